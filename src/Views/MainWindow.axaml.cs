@@ -1,0 +1,7 @@
+using Avalonia.Controls;
+
+namespace Client.Views;
+
+public partial class MainWindow : Window
+{
+}
