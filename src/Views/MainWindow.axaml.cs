@@ -4,4 +4,8 @@ namespace Client.Views;
 
 public partial class MainWindow : Window
 {
+    public MainWindow()
+    {
+        InitializeComponent();
+    }
 }
