@@ -18,7 +18,7 @@ namespace Client.Services
         private static ApiClient? _instance;
         public static ApiClient Instance => _instance ??= new ApiClient();
 
-        public HttpClient Http { get; }
+        public HttpClient Http { get; private set; }
 
         public string CurrentBaseUrl => Http.BaseAddress?.ToString() ?? "https://deadlines.example/";
 
@@ -70,7 +70,12 @@ namespace Client.Services
             if (!trimmed.EndsWith("/")) trimmed += "/";
             if (Uri.TryCreate(trimmed, UriKind.Absolute, out var uri))
             {
-                Http.BaseAddress = uri;
+                // HttpClient refuses a new BaseAddress once it has sent a request, so a new client
+                // takes over, with the headers set so far.
+                var http = new HttpClient { BaseAddress = uri };
+                foreach (var header in Http.DefaultRequestHeaders)
+                    http.DefaultRequestHeaders.TryAddWithoutValidation(header.Key, header.Value);
+                Http = http;
                 UserSettingsService.Instance.SaveApiBaseUrl(trimmed);
             }
         }
