@@ -18,6 +18,9 @@ public partial class AdminDashboardView : UserControl
     public AdminDashboardView()
     {
         InitializeComponent();
+        // Internal templates can't be named by {x:Static} in the markup, so they are handed on here.
+        SubjectsList.ItemTemplate = EntryCardTemplate;
+        ColorSwatches.ItemTemplate = ColorSwatchTemplate;
     }
 
     // Coloured status dot, name and an optional bracketed detail.
