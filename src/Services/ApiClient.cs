@@ -116,10 +116,10 @@ namespace Client.Services
             try
             {
                 // The ID is escaped so characters like '&' or spaces stay inside the query value.
-                var response = await Http.GetAsync($"/api/auth/check-isu?isu={Uri.EscapeDataString(isu)}");
+                using var response = await Http.GetAsync($"api/auth/check-isu?isu={Uri.EscapeDataString(isu)}");
                 if (response.IsSuccessStatusCode)
                 {
-                    var json = await JsonDocument.ParseAsync(await response.Content.ReadAsStreamAsync());
+                    using var json = await JsonDocument.ParseAsync(await response.Content.ReadAsStreamAsync());
                     if (json.RootElement.TryGetProperty("exists", out var existsElement))
                         return (existsElement.GetBoolean(), true, null);
                     return (false, true, null);
@@ -141,7 +141,7 @@ namespace Client.Services
             try
             {
                 var model = new { Isu = isu, Pin = pin };
-                var response = await Http.PostAsJsonAsync("/api/auth/register", model);
+                using var response = await Http.PostAsJsonAsync("api/auth/register", model);
                 if (response.IsSuccessStatusCode)
                     return (true, null);
 
@@ -159,7 +159,7 @@ namespace Client.Services
             try
             {
                 var model = new { Isu = isu, Pin = pin };
-                var response = await Http.PostAsJsonAsync("/api/auth/login", model);
+                using var response = await Http.PostAsJsonAsync("api/auth/login", model);
                 if (response.IsSuccessStatusCode)
                     return (true, null);
 
@@ -184,10 +184,10 @@ namespace Client.Services
         {
             try
             {
-                var response = await Http.PutAsync($"/api/deadlines/{id}/toggle", null);
+                using var response = await Http.PutAsync($"api/deadlines/{id}/toggle", null);
                 if (response.IsSuccessStatusCode)
                 {
-                    var json = await JsonDocument.ParseAsync(await response.Content.ReadAsStreamAsync());
+                    using var json = await JsonDocument.ParseAsync(await response.Content.ReadAsStreamAsync());
                     var isCompleted = json.RootElement.GetProperty("isCompleted").GetBoolean();
                     DateTime? completedAt = null;
                     if (json.RootElement.TryGetProperty("completedAtUtc", out var compElement) && compElement.ValueKind != JsonValueKind.Null)

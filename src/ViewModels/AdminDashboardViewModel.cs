@@ -51,7 +51,7 @@ public partial class AdminDashboardViewModel : ViewModelBase
 
     public async Task LoadSubjectsAsync()
     {
-        if (await SendAsync(http => http.GetAsync("/api/subjects")) is not { } response) return;
+        if (await SendAsync(http => http.GetAsync("api/subjects")) is not { } response) return;
         Subjects.Clear();
         foreach (var subject in await response.Content.ReadFromJsonAsync<List<SubjectDto>>() ?? []) Subjects.Add(subject);
     }
@@ -74,7 +74,7 @@ public partial class AdminDashboardViewModel : ViewModelBase
         }
 
         var body = new { Name = SubjectName, ColorCode = SubjectColor, DefaultClassTime = classTime };
-        if (await SendAsync(http => http.PostAsJsonAsync("/api/subjects", body)) is not { } response) return;
+        if (await SendAsync(http => http.PostAsJsonAsync("api/subjects", body)) is not { } response) return;
         Subjects.Add((await response.Content.ReadFromJsonAsync<SubjectDto>())!);
         SubjectName = SubjectClassTime = string.Empty;
     }
@@ -82,7 +82,7 @@ public partial class AdminDashboardViewModel : ViewModelBase
     [RelayCommand]
     private async Task DeleteItemAsync(SubjectDto subject)
     {
-        if (await SendAsync(http => http.DeleteAsync($"/api/subjects/{subject.Id}")) != null) Subjects.Remove(subject);
+        if (await SendAsync(http => http.DeleteAsync($"api/subjects/{subject.Id}")) != null) Subjects.Remove(subject);
     }
 
     [RelayCommand]
@@ -99,7 +99,7 @@ public partial class AdminDashboardViewModel : ViewModelBase
         var attachmentUrls = string.Join("\n", Links.Where(l => !string.IsNullOrWhiteSpace(l.Url))
             .Select(l => string.IsNullOrWhiteSpace(l.Title) ? l.Url.Trim() : $"{l.Title.Trim()} | {l.Url.Trim()}"));
         var body = new { Title, Description, DueDateUtc = due.ToUniversalTime(), SubjectId = SelectedSubject?.Id ?? 0, AttachmentUrls = attachmentUrls };
-        if (await SendAsync(http => http.PostAsJsonAsync("/api/deadlines", body)) == null) return;
+        if (await SendAsync(http => http.PostAsJsonAsync("api/deadlines", body)) == null) return;
         Title = Description = string.Empty;
         SelectedSubject = null;
         Links.Clear();

@@ -117,7 +117,7 @@ public partial class MainViewModel : ViewModelBase
     [RelayCommand]
     private async Task LoadDeadlinesAsync()
     {
-        if (await SendAsync(http => http.GetAsync("/api/deadlines")) is not { } response) return;
+        if (await SendAsync(http => http.GetAsync("api/deadlines")) is not { } response) return;
         _deadlines = await response.Content.ReadFromJsonAsync<List<DeadlineDto>>() ?? [];
         BuildGroups();
     }
